@@ -1,0 +1,221 @@
+using System;
+using UnityEngine;
+using UnityEngine.Purchasing;
+
+
+
+// Deriving the Purchaser class from IStoreListener enables it to receive messages from Unity Purchasing.
+public class Purchaser : MonoBehaviour, IStoreListener {
+
+  public delegate void PurchaseFinishedHandler(bool success, string message);
+
+  public event Purchaser.PurchaseFinishedHandler PurchaseFinished;
+
+  private static IStoreController m_StoreController;          // The Unity Purchasing system.
+  private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
+
+
+  public static string removeAdsId = "removeads";
+  public static string buyCoinsId = "buycoins";
+  public static string unlockLevelsId = "unlocklevels";
+
+  // Apple App Store-specific product identifier for the subscription product.
+  private static string kProductNameAppleSubscription =  "com.unity3d.subscription.new";
+
+  // Google Play Store-specific product identifier subscription product.
+  private static string kProductNameGooglePlaySubscription =  "com.unity3d.subscription.original";
+
+
+
+  void Start() {
+    // If we haven't set up the Unity Purchasing reference
+    if (m_StoreController == null) {
+      // Begin to configure our connection to Purchasing
+      InitializePurchasing();
+    }
+  }
+
+  public void InitializePurchasing() {
+    // If we have already connected to Purchasing ...
+    if (IsInitialized()) {
+      // ... we are done here.
+      return;
+    }
+
+    // Create a builder, first passing in a suite of Unity provided stores.
+    var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+
+    // Add a product to sell / restore by way of its identifier.
+
+    builder.AddProduct(removeAdsId, ProductType.NonConsumable);
+    builder.AddProduct(buyCoinsId, ProductType.NonConsumable);
+    builder.AddProduct(unlockLevelsId, ProductType.NonConsumable);
+
+    // Kick off the remainder of the set-up with an asynchrounous call, passing the configuration builder object and this class.
+    UnityPurchasing.Initialize(this, builder);
+  }
+
+  private bool IsInitialized() {
+    return m_StoreController != null && m_StoreExtensionProvider != null;
+  }
+
+
+
+  public void RemoveAds() {
+    BuyProductID(removeAdsId);
+  }
+
+  public void BuyCoins() {
+    BuyProductID(buyCoinsId);
+  }
+
+  public void UnlockAllLevels() {
+    BuyProductID(unlockLevelsId);
+  }
+
+
+
+
+  public string GetAdsPrice() {
+    return GetPrice(removeAdsId);
+  }
+
+  public string GetCoinsPrice() {
+    return GetPrice(buyCoinsId);
+  }
+
+  public string GetUnlockPrice() {
+    return GetPrice(unlockLevelsId);
+  }
+
+  string GetPrice(string id) {
+    var  product = m_StoreController.products.WithID(id);
+    return product.metadata.localizedPriceString;
+  }
+
+
+  void BuyProductID(string productId) {
+    // If Purchasing has been initialized ...
+    if (IsInitialized()) {
+      // ... look up the Product reference with the general product identifier and the Purchasing
+      // system's products collection.
+      var product = m_StoreController.products.WithID(productId);
+
+      // If the look up found a product for this device's store and that product is ready to be sold ...
+      if (product != null && product.availableToPurchase) {
+        Debug.Log(string.Format("Purchasing product asychronously: '{0}'", product.definition.id));
+        // ... buy the product. Expect a response either through ProcessPurchase or OnPurchaseFailed
+        // asynchronously.
+        m_StoreController.InitiatePurchase(product);
+      } else { // Otherwise ...
+        // ... report the product look-up failure situation
+        if (PurchaseFinished != null) {
+          PurchaseFinished(false, "Not purchasing product, either is not found or is not available for purchase");
+        }
+
+        Debug.Log("BuyProductID: FAIL. Not purchasing product, either is not found or is not available for purchase");
+      }
+    } else { // Otherwise ...
+        // ... report the fact Purchasing has not succeeded initializing yet. Consider waiting longer or
+        // retrying initiailization.
+      Debug.Log("BuyProductID FAIL. Not initialized.");
+    }
+  }
+
+
+  // Restore purchases previously made by this customer. Some platforms automatically restore purchases, like Google.
+  // Apple currently requires explicit purchase restoration for IAP, conditionally displaying a password prompt.
+  public void RestorePurchases() {
+    // If Purchasing has not yet been set up ...
+    if (!IsInitialized()) {
+      // ... report the situation and stop restoring. Consider either waiting longer, or retrying initialization.
+      Debug.Log("RestorePurchases FAIL. Not initialized.");
+      return;
+    }
+
+    // If we are running on an Apple device ...
+    if (Application.platform == RuntimePlatform.IPhonePlayer ||
+      Application.platform == RuntimePlatform.OSXPlayer) {
+      // ... begin restoring purchases
+      Debug.Log("RestorePurchases started ...");
+
+      // Fetch the Apple store-specific subsystem.
+      var apple = m_StoreExtensionProvider.GetExtension<IAppleExtensions>();
+      // Begin the asynchronous process of restoring purchases. Expect a confirmation response in
+      // the Action<bool> below, and ProcessPurchase if there are previously purchased products to restore.
+      apple.RestoreTransactions((result) => {
+        // The first phase of restoration. If no more responses are received on ProcessPurchase then
+        // no purchases are available to be restored.
+        Debug.Log("RestorePurchases continuing: " + result + ". If no further messages, no purchases available to restore.");
+      });
+    } else {
+      // We are not running on an Apple device. No work is necessary to restore purchases.
+      Debug.Log("RestorePurchases FAIL. Not supported on this platform. Current = " + Application.platform);
+    }
+  }
+
+
+  //
+  // --- IStoreListener
+  //
+
+  public void OnInitialized(IStoreController controller, IExtensionProvider extensions) {
+    // Purchasing has succeeded initializing. Collect our Purchasing references.
+    Debug.Log("OnInitialized: PASS");
+
+    // Overall Purchasing system, configured with products for this application.
+    m_StoreController = controller;
+    // Store specific subsystem, for accessing device-specific store features.
+    m_StoreExtensionProvider = extensions;
+  }
+
+
+  public void OnInitializeFailed(InitializationFailureReason error) {
+    // Purchasing set-up has not succeeded. Check error for reason. Consider sharing this reason with the user.
+    Debug.Log("OnInitializeFailed InitializationFailureReason:" + error);
+  }
+
+
+  public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args) {
+    if (String.Equals(args.purchasedProduct.definition.id, removeAdsId, StringComparison.Ordinal)) {
+      Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
+      GameManager.Instance.RemoveAds();
+    }
+    else if (String.Equals(args.purchasedProduct.definition.id, buyCoinsId, StringComparison.Ordinal)) {
+      Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
+      GameManager.Instance.RemoveAds();
+      GameManager.Instance.AddCoins();
+
+    }
+    else if (String.Equals(args.purchasedProduct.definition.id, unlockLevelsId, StringComparison.Ordinal)) {
+      Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
+      GameManager.Instance.RemoveAds();
+      GameManager.Instance.UnlockAllLevels();
+    }
+    // Or ... an unknown product has been purchased by this user.
+    else {
+      Debug.Log(string.Format("ProcessPurchase: FAIL. Unrecognized product: '{0}'", args.purchasedProduct.definition.id));
+    }
+
+    // Return a flag indicating whether this product has completely been received, or if the application needs
+    // to be reminded of this purchase at next app launch. Use PurchaseProcessingResult.Pending when still
+    // saving purchased products to the cloud, and when that save is delayed.
+    if (PurchaseFinished != null) {
+      PurchaseFinished(true, "Thank you for the purchase. Have fun!");
+    }
+
+    return PurchaseProcessingResult.Complete;
+  }
+
+
+  public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason) {
+    // A product purchase attempt did not succeed. Check failureReason for more detail. Consider sharing
+    // this reason with the user to guide their troubleshooting actions.
+    Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}",
+      product.definition.storeSpecificId, failureReason));
+
+    if (PurchaseFinished != null) {
+      PurchaseFinished(false, failureReason.ToString());
+    }
+  }
+}
