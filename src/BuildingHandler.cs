@@ -103,6 +103,7 @@ public class BuildingHandler : MonoBehaviour, IBuildingHandler
     void Start()
     {
         SoundSource = GetComponent<AudioSource>();
+        Initialize();
     }
 
     /// <summary>
@@ -166,6 +167,12 @@ public class BuildingHandler : MonoBehaviour, IBuildingHandler
             pressingTime = 0;
         }
         Vector2 mousePosition = InputManager.Instance.GetWorldPosition();
+
+        // Motor wheels drive only while the game is on and the screen is pressed.
+        foreach (GameObject w in Wheels.Where(w => w.GetComponent<Wheel>().IsMotored))
+        {
+            w.GetComponent<HingeJoint2D>().useMotor = GameManager.Instance.IsGameOn && InputManager.Instance.IsPressing();
+        }
 
         if (GameManager.Instance.IsGameOn)
         {

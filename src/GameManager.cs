@@ -229,8 +229,8 @@ public class GameManager
     public void CalcBadgets()
     {
         var result = 0;
-        // The sum runs over enum values 0 through Europa, then adds the purchased coins.
-        for (var i = 0; i <= (int)PLanetType.Europa; i++)
+        // The sum runs over every planet, Moon through Titan, then adds the purchased coins.
+        for (var i = 0; i <= (int)PLanetType.Titan; i++)
         {
             var planet = (PLanetType)i;
             result += this.CalcBadgets(planet);
