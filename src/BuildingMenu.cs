@@ -454,6 +454,14 @@ public class BuildingMenu {
                 Handler.PlayOneShot(Handler.TapSound);
             }
 
+            // A completed stage goes on to the next one of the planet.
+            if (GameManager.Instance.Completed && GameManager.Instance.Stage < GameManager.StagesPerPlanet) {
+                if (GUI.Button(new Rect(ScreenW - btnSize - btnMargin, ScreenH / 2 - btnSize / 2, btnSize, btnSize), PlayTexture)) {
+                    Handler.PlayOneShot(Handler.TapSound);
+                    Camera.main.GetComponent<FadeInOut>().FadeOut(() => GameManager.Instance.PlayNextStage(Handler));
+                }
+            }
+
             if (Handler.Rockets != null && Handler.Rockets.Count > 0) {
                 GUI.color = (GameManager.Instance.Fuel > 0) ? Color.white : new Color(1,1,1, 0.4f);
                 // Fuel bar width is the fuel share of a button width, floored at zero: fuel 30 of
