@@ -11,6 +11,9 @@ namespace Host
 {
     public static class Player
     {
+        /// <summary>Where a hold keeps pressing until the next command releases it; null when released.</summary>
+        private static Vector2? _held;
+
         public static void Start(string dataFolder)
         {
             Screen.SetResolution(1280, 720, false);
@@ -26,15 +29,23 @@ namespace Host
             int hash = line.IndexOf('#');
             string[] words = (hash >= 0 ? line.Substring(0, hash) : line).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) { return true; }
+            if (_held.HasValue && words[0] != "show" && words[0] != "wait")
+            {
+                Pointer(false, _held.Value.x, _held.Value.y);
+                _held = null;
+            }
             float[] n = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
             switch (words[0])
             {
                 case "click" when n.Length == 2:
-                    Hold(n[0], n[1], 2);
+                    Pointer(true, n[0], n[1]);
+                    Pointer(true, n[0], n[1]);
+                    Pointer(false, n[0], n[1]);
                     break;
                 case "hold" when n.Length == 3:
-                    Hold(n[0], n[1], (int)n[2]);
-                    break;
+                    for (int i = 0; i < n[2]; i++) { Pointer(true, n[0], n[1]); }
+                    _held = new Vector2(n[0], n[1]);
+                    return true;
                 case "drag" when n.Length == 4:
                     Drag(n[0], n[1], n[2], n[3]);
                     break;
@@ -59,13 +70,6 @@ namespace Host
             }
             Settle();
             return true;
-        }
-
-        /// <summary>Presses at a screen point (y down from the top) for some frames, then releases.</summary>
-        private static void Hold(float x, float y, int frames)
-        {
-            for (int i = 0; i < Math.Max(1, frames); i++) { Pointer(true, x, y); }
-            Pointer(false, x, y);
         }
 
         private static void Drag(float x1, float y1, float x2, float y2)
