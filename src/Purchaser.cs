@@ -11,8 +11,8 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 
   public event Purchaser.PurchaseFinishedHandler PurchaseFinished;
 
-  private static IStoreController m_StoreController;          // The Unity Purchasing system.
-  private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
+  private IStoreController m_StoreController;          // The Unity Purchasing system.
+  private IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
 
 
   public static string removeAdsId = "removeads";
