@@ -30,6 +30,7 @@ public class Wheel : MonoBehaviour
   private static Sprite _rollTex;
 
   private static Material _dust;
+  private static GameManager.PLanetType _dustPlanet;
 
   /// <summary>
   /// Frame countdown that keeps IsColliding true for up to 20 frames after the last contact, so
@@ -65,9 +66,11 @@ public class Wheel : MonoBehaviour
   {
     get
     {
-      if (_dust == null)
+      // Loaded again when the planet changes, since each planet has its own dust.
+      if (_dust == null || _dustPlanet != GameManager.Instance.Planet)
       {
         _dust = Resources.Load<Material>("Materials/" + GameManager.Instance.Planet.ToString().ToLower() + "_dust");
+        _dustPlanet = GameManager.Instance.Planet;
       }
 
       return _dust;
