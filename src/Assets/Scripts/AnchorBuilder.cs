@@ -288,9 +288,10 @@ namespace Assets.Scripts
 
                 foreach (BaseJoint j in joints)
                 {
-                    // A joint that would link the target to itself or duplicate an existing link
-                    // is dropped rather than redirected.
-                    if (j.a == connectedAnchor || !CheckDoubleJoints(j.a, connectedAnchor))
+                    // A joint that would link the target to itself, duplicate an existing link or
+                    // join two fixed anchors (as ConnectAnchors refuses) is dropped rather than
+                    // redirected.
+                    if (j.a == connectedAnchor || !CheckDoubleJoints(j.a, connectedAnchor) || (j.a.GetComponent<Anchor>().IsFixed && connectedAnchor.GetComponent<Anchor>().IsFixed))
                     {
                         Handler.AllJoints.Remove(j);
                         MonoBehaviour.Destroy(j.joint);
