@@ -135,6 +135,28 @@ public class RunTests : GameTest
     }
 
     [Fact]
+    public void ARunZoomsOutRollingWheelsRaiseDustAndSoundAndHardGroundHitsBang()
+    {
+        BuildMoonRover();
+        Run("click 1196 360", "wait 60");
+        Assert.True(Camera.main.orthographicSize > 5.3f);
+        GameObject ground = GameObject.Find("Ground");
+        GameObject wheel = Handler.Wheels[0];
+        wheel.GetComponent<Rigidbody2D>().velocity = new Vector2(2, 0);
+        wheel.SendMessage("OnCollisionEnter2D", new Collision2D(ground, Vector2.zero));
+        Assert.Contains("sound: wheels", ConsoleOf(() => Run("wait 1")));
+        ParticleSystem dust = Find<ParticleSystem>();
+        Assert.True(dust.isPlaying && dust.enableEmission);
+        wheel.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Run("wait 1");
+        Assert.False(dust.enableEmission);
+
+        GameObject chassis = GameObject.Find("Chassis");
+        Assert.DoesNotContain("bang", ConsoleOf(() => chassis.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new Vector2(0, 0.5f)))));
+        Assert.Contains("sound: Sounds/bang", ConsoleOf(() => chassis.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new Vector2(0, 3)))));
+    }
+
+    [Fact]
     public void WheelDustIsThePlanetsOwn()
     {
         EnterMoon1();
