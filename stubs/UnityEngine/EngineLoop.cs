@@ -45,8 +45,6 @@ namespace UnityEngine
 
         public static IReadOnlyList<GlShape> Shapes { get { return shapes; } }
 
-        public static IEnumerable<GameObject> Objects { get { return LiveObjects(); } }
-
         /// <summary>True while a scene load is pending or a coroutine is running.</summary>
         public static bool Busy { get { return pendingScene != null || coroutines.Any(c => !c.finished && c.owner != null); } }
 

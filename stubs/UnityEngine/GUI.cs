@@ -10,27 +10,17 @@ namespace UnityEngine
     {
         Normal,
         Bold,
-        Italic,
-        BoldAndItalic,
     }
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
         MiddleLeft,
-        MiddleCenter,
         MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight,
     }
 
     public sealed class GUIStyleState
     {
         public Texture2D background { get; set; }
-        public Color textColor { get; set; } = Color.white;
     }
 
     public sealed class GUIStyle
@@ -39,7 +29,6 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
         public GUIStyleState normal { get; } = new GUIStyleState();
         public GUIStyleState hover { get; } = new GUIStyleState();
         public GUIStyleState active { get; } = new GUIStyleState();

@@ -8,24 +8,14 @@ namespace UnityEngine
     public enum RigidbodyConstraints2D
     {
         None = 0,
-        FreezePositionX = 1,
-        FreezePositionY = 2,
-        FreezePosition = 3,
         FreezeRotation = 4,
         FreezeAll = 7,
     }
 
     public enum RigidbodySleepMode2D
     {
-        NeverSleep,
         StartAwake,
         StartAsleep,
-    }
-
-    public enum ForceMode2D
-    {
-        Force,
-        Impulse,
     }
 
     public static class Physics2D
@@ -47,10 +37,10 @@ namespace UnityEngine
         public RigidbodyConstraints2D constraints { get; set; }
         public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
 
-        /// <summary>A force changes the velocity by force / mass over one fixed step; an impulse at once.</summary>
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        /// <summary>A force changes the velocity by force / mass over one fixed step.</summary>
+        public void AddForce(Vector2 force)
         {
-            velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1);
+            velocity += force / mass * Time.fixedDeltaTime;
         }
     }
 

@@ -22,7 +22,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        private static Texture2D _white, _black;
+        private static Texture2D _black;
 
         internal Texture2D() { }
 
@@ -31,8 +31,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public static Texture2D whiteTexture { get { return _white ?? (_white = new Texture2D(4, 4) { name = "white" }); } }
 
         public static Texture2D blackTexture { get { return _black ?? (_black = new Texture2D(4, 4) { name = "black" }); } }
     }
@@ -102,7 +100,6 @@ namespace UnityEngine
 
     public enum ParticleSystemSimulationSpace
     {
-        Local,
         World,
     }
 
