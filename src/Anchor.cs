@@ -113,8 +113,9 @@ public class Anchor : MonoBehaviour
             }
 
             // Average signed rotation over all struts of this anchor; index i lines up with
-            // startDirections and currentAngles because all three lists are filled together.
-            return allAngles / allJoints.Count;
+            // startDirections and currentAngles because all three lists are filled together; an
+            // anchor with no struts has no rotation.
+            return allJoints.Count > 0 ? allAngles / allJoints.Count : 0f;
         }
 
         return 0f;

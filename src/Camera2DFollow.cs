@@ -79,8 +79,10 @@ public class Camera2DFollow : MonoBehaviour {
             // stops within 0.1 of the target size.
             camera.orthographicSize += (targetSize - camera.orthographicSize) * 0.005f;
 
-            // Zoom changes the view width, so the x limits and CameraW are recomputed with it.
-            maxX = Ground.GetComponent<Renderer>().bounds.size.x / 2 - (Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, 0)).x - Camera.main.ScreenToWorldPoint(new Vector2(0, 0)).x) / 2-0.2f;
+            // Zoom changes the view width, so the x limits (once the ground is set) and CameraW are
+            // recomputed with it.
+            if (Ground != null)
+                maxX = Ground.GetComponent<Renderer>().bounds.size.x / 2 - (Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, 0)).x - Camera.main.ScreenToWorldPoint(new Vector2(0, 0)).x) / 2-0.2f;
             minX = -maxX;
 
             CameraW = (Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, 0)) - Camera.main.ScreenToWorldPoint(new Vector2(0, 0))).x;

@@ -28,9 +28,9 @@ public class ChassisHandler : MonoBehaviour {
         // Perpendicular to the strut, 0.08 long, giving a 0.16-wide quad.
         var del = -0.08f * Vector3.Cross(new Vector3(vec.x, vec.y, 0), new Vector3(0, 0, 1)).normalized;
 
-        GL.Begin(GL.QUADS);
-
         material.SetPass(0);
+
+        GL.Begin(GL.QUADS);
 
         GL.TexCoord2(0.0f, 0.0f);
         GL.Vertex3(a.x - del.x, a.y - del.y, 0);
@@ -52,8 +52,8 @@ public class ChassisHandler : MonoBehaviour {
     void DrawAnchor(Vector2 pos) {
         float sz = 0.12f;
 
-        GL.Begin(GL.TRIANGLE_STRIP);
         AnchorMaterial.SetPass(0);
+        GL.Begin(GL.TRIANGLE_STRIP);
 
         // Nine steps of 45 degrees close the circle; each rim point is paired with the centre in
         // the strip.
@@ -82,8 +82,8 @@ public class ChassisHandler : MonoBehaviour {
 
                 // Assumes every joint has a connected body.
                 var otherPos = k.connectedBody.transform;
-                DrawStick(new Vector2(i.transform.position.x, i.transform.position.y) + k.anchor,
-                          new Vector2(otherPos.position.x, otherPos.position.y) + k.connectedAnchor, SteelMaterial,
+                DrawStick((Vector2)i.transform.TransformPoint(k.anchor),
+                          (Vector2)otherPos.TransformPoint(k.connectedAnchor), SteelMaterial,
                           k.distance);
             }
 
@@ -91,8 +91,8 @@ public class ChassisHandler : MonoBehaviour {
             foreach (var k in sp) {
 
                 var otherPos = k.connectedBody.transform;
-                DrawStick(new Vector2(i.transform.position.x, i.transform.position.y) + k.anchor,
-                          new Vector2(otherPos.position.x, otherPos.position.y) + k.connectedAnchor, SpringMaterial,
+                DrawStick((Vector2)i.transform.TransformPoint(k.anchor),
+                          (Vector2)otherPos.TransformPoint(k.connectedAnchor), SpringMaterial,
                           k.distance);
             }
         }

@@ -154,6 +154,14 @@ public class RunTests : GameTest
         GameObject chassis = GameObject.Find("Chassis");
         Assert.DoesNotContain("bang", ConsoleOf(() => chassis.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new Vector2(0, 0.5f)))));
         Assert.Contains("sound: Sounds/bang", ConsoleOf(() => chassis.SendMessage("OnCollisionEnter2D", new Collision2D(ground, new Vector2(0, 3)))));
+
+        // A follow camera whose ground is not set yet still zooms.
+        GameObject early = new GameObject("Early");
+        early.AddComponent<Camera>();
+        early.AddComponent<Camera2DFollow>().SetSize(8);
+        Run("wait 30");
+        Assert.Empty(EngineLoop.Errors);
+        Assert.True(early.GetComponent<Camera>().orthographicSize > 5.3f);
     }
 
     [Fact]
