@@ -122,9 +122,8 @@ namespace Host
             text.AppendLine("scene " + SceneManager.GetActiveScene().name);
             foreach (EngineLoop.GuiItem item in EngineLoop.Gui)
             {
-                string alpha = item.Alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " (alpha {0:0.##})", item.Alpha) : string.Empty;
                 string skin = item.Kind.EndsWith("button") && item.Skin != "default" ? " {" + item.Skin + "}" : string.Empty;
-                text.AppendLine("  " + item.Kind + " " + item.Rect + " " + item.Content?.Replace("\n", " / ") + skin + alpha);
+                text.AppendLine("  " + item.Kind + " " + item.Rect + " " + item.Content?.Replace("\n", " / ") + skin + Alpha(item.Alpha));
             }
             Camera camera = Camera.main;
             Rect screen = new Rect(0, 0, Screen.width, Screen.height);
@@ -134,8 +133,7 @@ namespace Host
                 Vector3 min = camera.WorldToScreenPoint(r.bounds.min), max = camera.WorldToScreenPoint(r.bounds.max);
                 Rect rect = new Rect(min.x, Screen.height - max.y, max.x - min.x, max.y - min.y);
                 if (rect.xMax < 0 || rect.x > screen.width || rect.yMax < 0 || rect.y > screen.height) { continue; }
-                string alpha = r.color.a < 1 ? string.Format(CultureInfo.InvariantCulture, " (alpha {0:0.##})", r.color.a) : string.Empty;
-                text.AppendLine("  sprite " + rect + " " + r.name + " " + r.sprite.name + alpha);
+                text.AppendLine("  sprite " + rect + " " + r.name + " " + r.sprite.name + Alpha(r.color.a));
             }
             foreach (EngineLoop.GlShape shape in EngineLoop.Shapes.Where(s => s.Mode == GL.QUADS && s.Vertices.Count == 4))
             {
@@ -144,6 +142,11 @@ namespace Host
                 text.AppendLine(string.Format(CultureInfo.InvariantCulture, "  strut ({0:0} {1:0}) - ({2:0} {3:0})", a.x, Screen.height - a.y, b.x, Screen.height - b.y));
             }
             return text.ToString();
+        }
+
+        private static string Alpha(float alpha)
+        {
+            return alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " (alpha {0:0.##})", alpha) : string.Empty;
         }
     }
 }

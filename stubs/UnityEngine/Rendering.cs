@@ -194,7 +194,7 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            Console.WriteLine("sound: " + (clip == null ? "(no clip)" : clip.name));
+            PlayOneShot(clip);
         }
 
         public void Stop() { isPlaying = false; }
